@@ -248,6 +248,7 @@ namespace BRIDAVEX
 
 			// get the speed from the vehicle
 			int _speed = (int)target.speed;
+			GameControllerScript.carSpeed = _speed;
 			
 			// display km/h in the Text instead of game speed
 			speedText.text = _speed + " km/h";
