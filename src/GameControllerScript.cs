@@ -220,9 +220,11 @@ public class GameControllerScript : MonoBehaviour {
 		gamePause = false;
 		gameFailed = false;
 
-		// Cash is banked before the counter is zeroed.
-		int ch = PlayerPrefs.GetInt("Cash" , 0);
-		PlayerPrefs.SetInt("Cash" , ch+ (int)(cashCounter*100));
+		// Cash is banked before the counter is zeroed, unless the failure has banked it already.
+		if (!GlobalVariable.isFailed){
+			int ch = PlayerPrefs.GetInt("Cash" , 0);
+			PlayerPrefs.SetInt("Cash" , ch+ (int)(cashCounter*100));
+		}
 		cashCounter = 0;
 		timer = 0;
 		GlobalVariable.isFailed = false;
@@ -236,8 +238,10 @@ public class GameControllerScript : MonoBehaviour {
 
 		Time.timeScale = 1f;
 		Application.LoadLevel (0);
-		int ch = PlayerPrefs.GetInt("Cash" , 0);
-		PlayerPrefs.SetInt("Cash" , ch+ (int)(cashCounter*100));
+		if (!GlobalVariable.isFailed){
+			int ch = PlayerPrefs.GetInt("Cash" , 0);
+			PlayerPrefs.SetInt("Cash" , ch+ (int)(cashCounter*100));
+		}
 		cashCounter = 0;
 		timer = 0;
 		GlobalVariable.isFailed = false;

@@ -125,10 +125,14 @@ public class GameTests {
 
 		Assert.StartsWith("level 2 | shown: menuDialog", Run("click replayBtnScript"));
 		Assert.True(Time.timeScale == 1 && AudioListener.volume == 1 && !GameControllerScript.gameFailed && !GlobalVariable.isFailed);
-		Assert.True(PlayerPrefs.GetInt("Cash", 0) > banked);
+		Assert.Equal(banked, PlayerPrefs.GetInt("Cash", 0));
 
 		PlayerPrefs.SetString("Sound", "False");
-		Run("hit", "click menuBtnScript");
+		Run("click speedPointerDown", "run 2", "hit");
+		banked = PlayerPrefs.GetInt("Cash", 0);
+		Assert.InRange(banked, 240, 340);
+		Run("click menuBtnScript");
+		Assert.Equal(banked, PlayerPrefs.GetInt("Cash", 0));
 		Assert.Equal(1, AudioListener.volume);
 		Assert.Equal(0, Host.level);
 		Assert.True(Time.timeScale == 1 && !GameControllerScript.gameFailed);
