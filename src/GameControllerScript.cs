@@ -17,7 +17,7 @@ public class GameControllerScript : MonoBehaviour {
 
 	public int carIndex;
 
-	public static GameObject fellowCam = null;
+	public static GameObject followCam = null;
 
 
 	public GameObject failedDialog;
@@ -51,7 +51,7 @@ public class GameControllerScript : MonoBehaviour {
 		carIndex = PlayerPrefs.GetInt ("Truck", 0);
 		cars [carIndex].SetActive (true);
 		// Every car prefab must keep its follow camera as child 3.
-		fellowCam = cars [carIndex].transform.GetChild (3).gameObject;
+		followCam = cars [carIndex].transform.GetChild (3).gameObject;
 
 		cashCounter = 0;
 		timer = 0;
@@ -65,11 +65,11 @@ public class GameControllerScript : MonoBehaviour {
 		int val = Random.Range (0, 1000) % skyboxs.Length;
 		if (val == 0){
 			light.intensity = 0f;
-			fellowCam.transform.GetChild(fellowCam.transform.childCount-1).transform.gameObject.SetActive(true);
+			followCam.transform.GetChild(followCam.transform.childCount-1).transform.gameObject.SetActive(true);
 		}
 		else{
 			light.intensity = 1.25f;
-			fellowCam.transform.GetChild(fellowCam.transform.childCount-1).transform.gameObject.SetActive(false);
+			followCam.transform.GetChild(followCam.transform.childCount-1).transform.gameObject.SetActive(false);
 		}
 		RenderSettings.skybox = skyboxs[val];
 	}

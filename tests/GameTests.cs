@@ -78,7 +78,7 @@ public class GameTests {
 			Assert.True(Host.game.cars[1].activeSelf && !Host.game.cars[0].activeSelf);
 			bool isNight = RenderSettings.skybox == Host.game.skyboxs[0];
 			Assert.Equal(isNight ? 0f : 1.25f, Host.game.light.intensity);
-			Assert.Equal(isNight, GameControllerScript.fellowCam.transform.GetChild(0).gameObject.activeSelf);
+			Assert.Equal(isNight, GameControllerScript.followCam.transform.GetChild(0).gameObject.activeSelf);
 			night |= isNight;
 			day |= !isNight;
 		}
