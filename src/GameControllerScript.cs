@@ -83,9 +83,9 @@ public class GameControllerScript : MonoBehaviour {
 				Time.timeScale =0;
 				failedDialog.SetActive(true);
 
-				int ch = PlayerPrefs.GetInt("Cash" , 0);
+				int cash = PlayerPrefs.GetInt("Cash" , 0);
 				// Cash is seconds spent above speed 10 times 100; 12.5 s gives 1250.
-				PlayerPrefs.SetInt("Cash" , ch+ (int)(cashCounter*100));
+				PlayerPrefs.SetInt("Cash" , cash+ (int)(cashCounter*100));
 				GlobalVariable.isFailed = true;
 				// Volume is only touched when the Sound setting is on.
 				if(PlayerPrefs.GetString("Sound","True").Equals("True")){
@@ -98,7 +98,7 @@ public class GameControllerScript : MonoBehaviour {
 		speedText.text = string.Empty + carSpeed;
 
 		timer += Time.deltaTime;
-		timeText.text = string.Empty + setFormate((int)timer);
+		timeText.text = string.Empty + formatTime((int)timer);
 
 		if(carSpeed>10){
 			cashCounter+= Time.deltaTime;
@@ -113,18 +113,18 @@ public class GameControllerScript : MonoBehaviour {
 	/// <summary>
 	/// Formats whole seconds as zero-padded MM:SS, so 125 becomes "02:05".
 	/// </summary>
-	string setFormate(int time){
-		int minut, sec;
+	string formatTime(int time){
+		int minute, sec;
 		string minS, secS;
-		minut = time/60;
+		minute = time/60;
 		sec = time %60;
 
 
 
-		if (minut > 9){
-			minS = string.Empty + minut;
+		if (minute > 9){
+			minS = string.Empty + minute;
 		}else{
-			minS = "0" + minut;
+			minS = "0" + minute;
 		}
 		if (sec>9){
 			secS = string.Empty + sec;
@@ -222,8 +222,8 @@ public class GameControllerScript : MonoBehaviour {
 
 		// Cash is banked before the counter is zeroed, unless the failure has banked it already.
 		if (!GlobalVariable.isFailed){
-			int ch = PlayerPrefs.GetInt("Cash" , 0);
-			PlayerPrefs.SetInt("Cash" , ch+ (int)(cashCounter*100));
+			int cash = PlayerPrefs.GetInt("Cash" , 0);
+			PlayerPrefs.SetInt("Cash" , cash+ (int)(cashCounter*100));
 		}
 		cashCounter = 0;
 		timer = 0;
@@ -239,8 +239,8 @@ public class GameControllerScript : MonoBehaviour {
 		Time.timeScale = 1f;
 		Application.LoadLevel (0);
 		if (!GlobalVariable.isFailed){
-			int ch = PlayerPrefs.GetInt("Cash" , 0);
-			PlayerPrefs.SetInt("Cash" , ch+ (int)(cashCounter*100));
+			int cash = PlayerPrefs.GetInt("Cash" , 0);
+			PlayerPrefs.SetInt("Cash" , cash+ (int)(cashCounter*100));
 		}
 		cashCounter = 0;
 		timer = 0;

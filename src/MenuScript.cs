@@ -112,8 +112,8 @@ public class MenuScript : MonoBehaviour {
 
 	}
 
-	void saveController(int a){
-		PlayerPrefs.SetInt ("Control", a);
+	void saveController(int control){
+		PlayerPrefs.SetInt ("Control", control);
 		// Writes to disk at once, before the scene change.
 		PlayerPrefs.Save ();
 	}
