@@ -65,11 +65,11 @@ public class GameControllerScript : MonoBehaviour {
 		int val = Random.Range (0, 1000) % skyboxs.Length;
 		if (val == 0){
 			light.intensity = 0f;
-			followCam.transform.GetChild(followCam.transform.childCount-1).transform.gameObject.SetActive(true);
+			followCam.transform.GetChild(followCam.transform.childCount-1).gameObject.SetActive(true);
 		}
 		else{
 			light.intensity = 1.25f;
-			followCam.transform.GetChild(followCam.transform.childCount-1).transform.gameObject.SetActive(false);
+			followCam.transform.GetChild(followCam.transform.childCount-1).gameObject.SetActive(false);
 		}
 		RenderSettings.skybox = skyboxs[val];
 	}
@@ -98,7 +98,7 @@ public class GameControllerScript : MonoBehaviour {
 		speedText.text = string.Empty + carSpeed;
 
 		timer += Time.deltaTime;
-		timeText.text = string.Empty + formatTime((int)timer);
+		timeText.text = formatTime((int)timer);
 
 		if(carSpeed>10){
 			cashCounter+= Time.deltaTime;
@@ -138,7 +138,7 @@ public class GameControllerScript : MonoBehaviour {
 
 	public void headLightScript(){
 
-		GameObject car = cars [carIndex] as GameObject;
+		GameObject car = cars [carIndex];
 		if (car) {
 			
 			// The headlight must be the car's last child.
